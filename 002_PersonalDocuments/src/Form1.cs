@@ -924,6 +924,11 @@ namespace PersonalDocuments
             this.picssxBarcode1.PreProcessAction = "";
             this.picssxBarcode1.SN = "BARCODE_SERIAL_NUMBER_PLACEHOLDER";
             this.picssxBarcode1.WriteChecksumChar = 0;
+            // 
+            // timer2
+            // 
+            this.timer2.Enabled = true;
+            this.timer2.Tick += new System.EventHandler(this.timer1_Tick);
             //
             // Form1
             //
@@ -1256,7 +1261,7 @@ namespace PersonalDocuments
             {
                 Directory.CreateDirectory(cacheFolder);
             }
-            storageFolder = baseFolder + @"\storage";
+            storageFolder = baseFolder + @"\Storage";
             if( !Directory.Exists(storageFolder) )
             {
                 Directory.CreateDirectory(storageFolder);
@@ -1609,9 +1614,8 @@ namespace PersonalDocuments
                     dc.TopMost = true;
                     dc.ShowDialog();
                 }
-                CleanUp();
-                
             }
+            CleanUp();
         }
 
         public void CleanUp()
@@ -1905,7 +1909,7 @@ namespace PersonalDocuments
         private void mnuContents_Click(object sender, System.EventArgs e)
         {
             string url = Application.StartupPath + @"\PersonalDocuments.chm";
-            ProcessStartInfo pi = new ProcessStartInfo(url);
+            ProcessStartInfo pi = Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + url.Replace('\\', '/') + "\"") : new ProcessStartInfo(url);
             System.Diagnostics.Process.Start(pi);
         }
 

@@ -135,7 +135,7 @@ namespace PersonalDocuments
 				string version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString();
 				this.lblProgress.Text = "Checking for new version...";
 				System.Windows.Forms.Application.DoEvents();
-				string xmlfile = "http://updates.example/updates/applications.xml";
+				string xmlfile = System.Configuration.ConfigurationSettings.AppSettings["UpdateXml"];
 				SoftwareUpdate software = new SoftwareUpdate(xmlfile, proxyServer, proxyPort, proxyUser, proxyPassword, proxyDomain);
 				software.OnDownloadData += new Brivanex.Internet.SoftwareUpdate.DownloadData(softwareUpdate_OnDownloadData);
 				int noChange;
