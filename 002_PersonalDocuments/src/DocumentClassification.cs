@@ -137,6 +137,7 @@ namespace PersonalDocuments
 			this.MinimizeBox = false;
 			this.Name = "DocumentClassification";
 			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.Text = "Document Classification";
 			this.Load += new System.EventHandler(this.DocumentClassification_Load);
 			this.Closed += new System.EventHandler(this.DocumentClassification_Closed);

@@ -126,6 +126,7 @@ namespace PersonalDocuments
 			cmd.ExecuteNonQuery();
 			this.txtType.Text = "";
 			LoadTypes();
+			this.txtType.Focus();
 		}
 
 		private void btnDelete_Click(object sender, System.EventArgs e)

@@ -1920,7 +1920,7 @@ namespace PersonalDocuments
         private void mnuUpdates_Click(object sender, System.EventArgs e)
         {
             WindowsUpdate wu = new WindowsUpdate(false, this);
-            wu.ShowDialog();
+            wu.Show();
         }
 
         private void menuItem6_Click(object sender, System.EventArgs e)

@@ -232,7 +232,7 @@ namespace PersonalDocuments
 			string path = (Form1.storageFolder + "\\" + this.lvResults.SelectedItems[0].SubItems[4].Text).Replace('\\', '/');
 			try
 			{
-				Process.Start(path);
+				Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + path + "\"") : new ProcessStartInfo(path));
 			}
 			catch(Exception x)
 			{

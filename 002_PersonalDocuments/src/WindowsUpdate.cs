@@ -160,6 +160,7 @@ namespace PersonalDocuments
 						software.Download(fileName);
 					}
 					software.ApplyEngineUpdates(exeFilePath);
+					this.Close();
 				}
 				else
 				{

@@ -215,6 +215,7 @@ namespace TD.SandBar
 
 		public ContainerBar()
 		{
+			this.Dock = DockStyle.Fill;
 			this.SetStyle(ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
 		}
 

@@ -9,7 +9,7 @@ namespace PersonalDocuments.Tests
 {
 	public class StartTests
 	{
-		public static void Stop(Form f)
+		internal static void Stop(Form f)
 		{
 			if (f != null)
 				Ui.Run(() => f.Close());

@@ -17,6 +17,7 @@ namespace PersonalDocuments.Tests
 	{
 		static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
 		static readonly Dictionary<string, Action<Form>> answers = new Dictionary<string, Action<Form>>();
+		static readonly HashSet<Form> older = new HashSet<Form>();
 		public static readonly List<string> Seen = new List<string>();
 
 		static Ui()
@@ -99,10 +100,16 @@ namespace PersonalDocuments.Tests
 			Run<object>(() => { a(); return null; });
 		}
 
-		/// <summary>The next dialog titled <paramref name="title"/> is handed to <paramref name="answer"/>.</summary>
+		/// <summary>The next dialog titled <paramref name="title"/> that opens from now on is handed to <paramref name="answer"/>.</summary>
 		public static void Answer(string title, Action<Form> answer)
 		{
-			lock (answers) answers[title] = answer;
+			lock (answers)
+			{
+				answers[title] = answer;
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+					if (f.Text == title)
+						older.Add(f);
+			}
 		}
 
 		static void AnswerDialogs()
@@ -112,7 +119,7 @@ namespace PersonalDocuments.Tests
 				Action<Form> a;
 				lock (answers)
 				{
-					if (!f.Visible || !answers.TryGetValue(f.Text, out a))
+					if (!f.Visible || older.Contains(f) || !answers.TryGetValue(f.Text, out a))
 						continue;
 					answers.Remove(f.Text);
 				}
