@@ -66,6 +66,7 @@ namespace PersonalDocuments.Tests
 			// Mono finalizes a closed dialog's owned forms at exit with their owner's fonts gone: dispose them now.
 			Ui.Run(() => this.dialogs.ForEach(x => x.Dispose()));
 			Ui.Run(() => Application.OpenForms.Cast<Form>().ToList().ForEach(x => x.Close()));
+			Ui.EndMain();
 			for (int i = 0; i < vars.Length; i++)
 				Environment.SetEnvironmentVariable(vars[i], this.saved[i]);
 			Ui.ForgetUser();

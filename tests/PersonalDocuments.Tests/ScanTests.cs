@@ -46,8 +46,7 @@ namespace PersonalDocuments.Tests
 					o.Close();
 			});
 			this.f = null;
-			while (Ui.Run(() => Application.MessageLoop))
-				System.Threading.Thread.Sleep(50);
+			Ui.EndMain();
 		}
 
 		/// <summary>A white page with a black mark whose place tells page i, or with a barcode made as Barcode.GenerateBarcode makes it.</summary>
@@ -287,17 +286,9 @@ namespace PersonalDocuments.Tests
 		List<string> Save(int n)
 		{
 			List<string> pdfs = new List<string>();
-			List<Form> answered = new List<Form>();
 			Action<Form> answer = null;
 			answer = d =>
 			{
-				// A dialog that is closing may still be listed for a moment: keep the answer for the next one.
-				if (answered.Contains(d))
-				{
-					Ui.Answer("Document Classification", answer);
-					return;
-				}
-				answered.Add(d);
 				string file = Ui.Get<string>(d, "file").Replace('\\', '/');
 				string s = (Path.GetDirectoryName(file) == Form1.assemblyFolder.Replace('\\', '/') && Ui.TextOf(d).Contains("of " + n)) + ":";
 				foreach (PdfPage p in PdfReader.Open(file, PdfDocumentOpenMode.Import).Pages)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using InnovativeSolutions.Encryption;
@@ -13,10 +14,12 @@ namespace PersonalDocuments.Tests
 		{
 			if (f != null)
 				Ui.Run(() => f.Close());
+			Ui.EndMain();
 		}
 
 		static void StartTrial(DateTime firstRun)
 		{
+			Ui.Run(() => Application.OpenForms.Cast<Form>().Where(n => n.Text == "Trial Version").ToList().ForEach(n => n.Close()));
 			Ui.ForgetUser();
 			RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\{69C1F60D-B103-4d81-BC6D-105F3588C7A4}");
 			key.SetValue("ID", new Encrypt("ENCRYPTION_KEY_PLACEHOLDER").EncryptText(firstRun.ToString(), CipherMode.ECB));

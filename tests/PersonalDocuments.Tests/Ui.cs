@@ -17,7 +17,6 @@ namespace PersonalDocuments.Tests
 	{
 		static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
 		static readonly Dictionary<string, Action<Form>> answers = new Dictionary<string, Action<Form>>();
-		static readonly HashSet<Form> older = new HashSet<Form>();
 		public static readonly List<string> Seen = new List<string>();
 
 		static Ui()
@@ -52,7 +51,7 @@ namespace PersonalDocuments.Tests
 		/// when a user starts it) and returns its main window once Form1_Load has set its title, or null when the start ended
 		/// without one.
 		/// </summary>
-		public static Form1 Start()
+		public static Form1 Start(bool checkUpdates = false)
 		{
 			bool ended = false;
 			queue.Add(() =>
@@ -69,6 +68,9 @@ namespace PersonalDocuments.Tests
 				Form1 main = ended ? null : Run(() => Application.OpenForms.OfType<Form1>().FirstOrDefault(f => f.Visible && f.Text != "Personal Documents 1.7"));
 				if (main != null || ended)
 				{
+					// The silent update check 2.5 s after the start is left on only where a test asks for it.
+					if (main != null && !checkUpdates)
+						Run(() => Get<System.Windows.Forms.Timer>(main, "tmrCheckUpdate").Enabled = false);
 					Run(() => Pump(300));
 					return ended ? null : main;
 				}
@@ -100,16 +102,10 @@ namespace PersonalDocuments.Tests
 			Run<object>(() => { a(); return null; });
 		}
 
-		/// <summary>The next dialog titled <paramref name="title"/> that opens from now on is handed to <paramref name="answer"/>.</summary>
+		/// <summary>The next dialog titled <paramref name="title"/> is handed to <paramref name="answer"/>.</summary>
 		public static void Answer(string title, Action<Form> answer)
 		{
-			lock (answers)
-			{
-				answers[title] = answer;
-				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-					if (f.Text == title)
-						older.Add(f);
-			}
+			lock (answers) answers[title] = answer;
 		}
 
 		static void AnswerDialogs()
@@ -119,7 +115,7 @@ namespace PersonalDocuments.Tests
 				Action<Form> a;
 				lock (answers)
 				{
-					if (!f.Visible || older.Contains(f) || !answers.TryGetValue(f.Text, out a))
+					if (!f.Visible || !answers.TryGetValue(f.Text, out a))
 						continue;
 					answers.Remove(f.Text);
 				}
@@ -164,6 +160,28 @@ namespace PersonalDocuments.Tests
 				Pump(300);
 				return Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Text == title);
 			});
+		}
+
+		/// <summary>
+		/// Waits for Main to return after its windows were closed; when the main window was closed inside
+		/// a nested loop Mono never leaves Application.Run, so its context is ended as Application.Exit would.
+		/// </summary>
+		public static void EndMain()
+		{
+			for (int i = 0; i < 40 && Run(() => Application.MessageLoop); i++)
+				Thread.Sleep(50);
+			Run(() =>
+			{
+				if (!Application.MessageLoop)
+					return;
+				BindingFlags any = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+				Type thread = typeof(Application).GetNestedType("MWFThread", any);
+				object current = thread.GetProperty("Current", any).GetValue(null);
+				((ApplicationContext)thread.GetProperty("Context", any).GetValue(current)).MainForm = null;
+				Application.ExitThread();
+			});
+			for (int i = 0; i < 40 && Run(() => Application.MessageLoop); i++)
+				Thread.Sleep(50);
 		}
 
 		public static void Pump(int ms)

@@ -164,7 +164,7 @@ namespace PersonalDocuments.Tests
 		{
 			Offer("1.7.0.0", "1.0.0.0");
 			Up();
-			main = Ui.Start();
+			main = Ui.Start(true);
 			int n = Ui.Seen.Count;
 			Ui.Answer("Done", m => m.Close());
 			Ui.Run(() => Ui.Pump(3000));
