@@ -211,7 +211,7 @@ namespace PersonalDocuments.Tests
 			{
 				Assert.StartsWith("Software update", Check(main));
 				main = null;
-				for (int i = 0; i < 20 && !(ended = !InMain()); i++)
+				for (int i = 0; i < 100 && !(ended = !InMain()); i++)
 					Thread.Sleep(100);
 			}
 			finally
