@@ -196,7 +196,8 @@ namespace PersonalDocuments
 			cmd.ExecuteNonQuery();
 
 			this.notifyIcon.ShowBalloon("Document stored", "Document " + this.index + " of " + this.total + " was stored as " + this.cboType.Text + ".", NETXP.Components.NotifyInfoFlags.Info, 1000);
-			this.mainForm.tmrRegisterInfo.Enabled = true;
+			if (this.index == this.total)
+				this.mainForm.tmrRegisterInfo.Enabled = true;
 			this.DialogResult = DialogResult.OK;
 			this.Close();
 		}

@@ -245,7 +245,7 @@ namespace PersonalDocuments
             this.mnuSearchLibrary.Index = 1;
             this.mnuSearchLibrary.Shortcut = System.Windows.Forms.Shortcut.CtrlF;
             this.mnuSearchLibrary.Text = "&Search your document library";
-            this.mnuSearchLibrary.Click += new System.EventHandler(this.menuItem3_Click_1);
+            this.mnuSearchLibrary.Click += new System.EventHandler(this.btnSearch_Activate);
             // 
             // mnuFileSeparator1
             // 

@@ -162,7 +162,7 @@ namespace PersonalDocuments.Tests
 			return d =>
 			{
 				AxSHDocVw.AxWebBrowser browser = Ui.Get<Form1>(d, "mainForm").axWebBrowser1;
-				this.log.Add(Ui.Get<Label>(d, "lblCount").Text + (browser.Visible && browser.LocationURL == Ui.Get<string>(d, "file") ? " shown" : "") + (d.Location == Point.Empty ? " at 0,0" : ""));
+				this.log.Add(Ui.Get<Label>(d, "lblCount").Text + (browser.Visible && browser.LocationURL == Ui.Get<string>(d, "file") ? " shown" : "") + (d.Location == Point.Empty ? " at 0,0" : "") + (Ui.Get<Form1>(d, "mainForm").tmrRegisterInfo.Enabled ? " after the prompt was armed" : ""));
 				this.log.AddRange(Ui.Get<ComboBox>(d, "cboType").Items.Cast<string>());
 				Ui.Get<ComboBox>(d, "cboType").SelectedItem = type;
 				Ui.Get<TextBox>(d, "txtKeywords").Text = keywords;
@@ -198,7 +198,7 @@ namespace PersonalDocuments.Tests
 			return string.Join(",", Ui.Get<ListView>(s, "lvResults").Items.Cast<ListViewItem>().Select(x => x.Text));
 		}
 
-		/// <summary>Search, then Reassemble on the result with that id (the Reassembly dialog is answered by the caller).</summary>
+		/// <summary>File > Search, then Reassemble on the result with that id (the Reassembly dialog is answered by the caller).</summary>
 		void Reassemble(Form1 f, string id)
 		{
 			Answers("Search Documents", s =>
@@ -210,7 +210,7 @@ namespace PersonalDocuments.Tests
 					s.Close();
 				}));
 			});
-			Ui.Fire(f, "btnSearch_Activate");
+			Ui.Run(() => Ui.Get<MenuItem>(f, "mnuSearchLibrary").PerformClick());
 		}
 
 		[Fact]

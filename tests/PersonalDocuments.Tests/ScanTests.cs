@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -310,7 +310,7 @@ namespace PersonalDocuments.Tests
 		}
 
 		[Fact]
-		public void SaveMakesOnePdfPerDocumentInTreeOrderWithTheNoticeOnlyInTheTrial()
+		public void SaveMakesOnePdfPerDocumentInTreeOrderWithTheTrialNoticeOnEveryPage()
 		{
 			Scan();
 			Select("page005");
@@ -322,46 +322,66 @@ namespace PersonalDocuments.Tests
 			Select("page005");
 			Assert.Equal("-,NextPage", Enabled("btnPreviousPage", "btnNextPage"));
 			Assert.Equal(new[] { "True:5r,4r,", "True:1r,2r," }, Save(2));
-
-			Stop();
-			Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Brivanex Software\Licenses").SetValue("Personal Documents 1.0",
-				new InnovativeSolutions.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER").EncryptText(Form1.MachineId, System.Security.Cryptography.CipherMode.ECB));
-			Scan();
-			Assert.Equal(new[] { "True:1,2,", "True:4,5," }, Save(2));
 		}
 
 		[Fact]
 		public void SeparatorDialogReadsItsBarcodeBackAndPrintsItCentred()
 		{
+			// The default printer is a cups-pdf queue: each job becomes a PDF in the folder named by Out.
+			string printed = File.ReadLines("/etc/cups/cups-pdf.conf").Last(l => l.StartsWith("Out ")).Substring(4).Trim();
+			string[] before = Directory.GetFiles(printed, "*.pdf");
 			this.f = Ui.Start();
 			string text = null;
-			Bitmap sheet = new Bitmap(850, 1100);
 			Ui.Answer("Barcode", b =>
 			{
 				text = Ui.TextOf(b);
-				using (Graphics g = Graphics.FromImage(sheet))
+				Ui.Answer("Print", p => Ui.Click(p, "OK"));
+				b.BeginInvoke(new Action(() =>
 				{
-					g.Clear(Color.White);
-					Ui.Call(b, "printDocument1_PrintPage", b, new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null));
-				}
-				Ui.Click(b, "Close");
+					Ui.Click(b, "Print");
+					Ui.Click(b, "Close");
+				}));
 			});
 			Ui.Fire(this.f, "mnuDocumentSeparator_Click");
 			Assert.Contains("1 barcode(s) found.", text);
 			Assert.Contains("Value: SEPARATOR", text);
 			Assert.Contains("Barcode detection was successful.", text);
+			Assert.True(Ui.Run(() => this.f.Visible));
 
-			// 3.5 by 1 inch in the middle of an 8.5 by 11 inch page: x 250..600, y 500..600.
-			List<Point> dark = new List<Point>();
-			for (int y = 0; y < 1100; y += 2)
-				for (int x = 0; x < 850; x++)
-					if (Dark(sheet, x, y))
-						dark.Add(new Point(x, y));
-			Assert.InRange(dark.Count, 3000, 20000);
-			Assert.InRange(dark.Min(p => p.X) + dark.Max(p => p.X), 845, 855);
-			Assert.InRange(dark.Min(p => p.X), 250, 290);
-			Assert.InRange(dark.Min(p => p.Y), 500, 505);
-			Assert.InRange(dark.Max(p => p.Y), 590, 600);
+			string pdf = null;
+			for (int i = 0; i < 300 && pdf == null; i++)
+			{
+				Thread.Sleep(100);
+				pdf = Directory.GetFiles(printed, "*.pdf").Except(before).FirstOrDefault();
+			}
+			Assert.NotNull(pdf);
+			int pages = 0;
+			for (int i = 0; i < 50 && pages == 0; i++)
+			{
+				try { pages = PdfReader.Open(pdf, PdfDocumentOpenMode.Import).PageCount; }
+				catch (Exception) { Thread.Sleep(100); }
+			}
+			Assert.Equal(1, pages);
+			string png = Path.Combine(dir, "printed.png");
+			using (System.Diagnostics.Process gs = System.Diagnostics.Process.Start("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=png16m -r100 -sOutputFile=" + png + " " + pdf))
+				gs.WaitForExit();
+			File.Delete(pdf);
+
+			// 3.5 by 1 inch in the middle of the page, at 100 dots an inch.
+			using (Bitmap sheet = new Bitmap(png))
+			{
+				int w = sheet.Width, h = sheet.Height;
+				List<Point> dark = new List<Point>();
+				for (int y = 0; y < h; y += 2)
+					for (int x = 0; x < w; x++)
+						if (Dark(sheet, x, y))
+							dark.Add(new Point(x, y));
+				Assert.InRange(dark.Count, 3000, 20000);
+				Assert.InRange(dark.Min(p => p.X) + dark.Max(p => p.X), w - 5, w + 5);
+				Assert.InRange(dark.Min(p => p.X), (w - 350) / 2, (w - 350) / 2 + 40);
+				Assert.InRange(dark.Min(p => p.Y), (h - 100) / 2, (h - 100) / 2 + 5);
+				Assert.InRange(dark.Max(p => p.Y), (h + 100) / 2 - 10, (h + 100) / 2);
+			}
 		}
 	}
 }

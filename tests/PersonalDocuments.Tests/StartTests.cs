@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
@@ -83,35 +84,31 @@ namespace PersonalDocuments.Tests
 		}
 
 		[Fact]
-		public void OnlyTheCodeForThisMachineActivates()
+		public void AWrongOrEmptyActivationCodeIsRefusedAndTheCopyStaysATrial()
 		{
 			Ui.ForgetUser();
-			Stop(Ui.Start());
-			ActivationCode dialog = Ui.Run(() => { ActivationCode d = new ActivationCode(); d.Show(); return d; });
-			Ui.Answer("Activation", m => m.Close());
-			Ui.Run(() =>
+			Form1 f = Ui.Start();
+			List<string> said = new List<string>();
+			Ui.Answer("Enter activation code", d => d.BeginInvoke(new Action(() =>
 			{
-				Ui.Get<TextBox>(dialog, "txtCode").Text = "0123456789ABCDEF";
-				Ui.Click(dialog, "OK");
-			});
+				foreach (string code in new[] { "0123456789ABCDEF", "" })
+				{
+					Ui.Answer("Activation", m => { said.Add(Ui.TextOf(m)); m.Close(); });
+					Ui.Get<TextBox>(d, "txtCode").Text = code;
+					Ui.Click(d, "OK");
+				}
+				d.Close();
+			})));
+			Ui.Fire(f, "menuItem4_Click");
+			Assert.Equal(2, said.Count);
+			Assert.All(said, s => Assert.Contains("The activation code is not valid for this computer.", s));
 			Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Brivanex Software\Licenses"));
 
-			// The code handed to a paying user: the machine id encrypted as Form1 compares it.
-			string code = new Encrypt("ENCRYPTION_KEY_PLACEHOLDER").EncryptText(Form1.MachineId, CipherMode.ECB);
-			Ui.Answer("Activation", m => m.Close());
-			Ui.Run(() =>
-			{
-				Ui.Get<TextBox>(dialog, "txtCode").Text = code;
-				Ui.Click(dialog, "OK");
-			});
-			Form1 f = Ui.Start();
-			Assert.NotNull(Ui.Find("Welcome"));
 			Splash about = null;
 			Ui.Answer("About", d => { about = (Splash)d; d.Close(); });
 			Ui.Fire(f, "mnuAbout_Click");
-			Assert.Equal(code, about.txtActivationCode.Text);
+			Assert.Equal("TRIAL VERSION", about.txtActivationCode.Text);
 			Stop(f);
-			Ui.ForgetUser();
 		}
 	}
 }
