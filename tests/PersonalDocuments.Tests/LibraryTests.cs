@@ -161,8 +161,9 @@ namespace PersonalDocuments.Tests
 		{
 			return d =>
 			{
-				AxSHDocVw.AxWebBrowser browser = Ui.Get<Form1>(d, "mainForm").axWebBrowser1;
-				this.log.Add(Ui.Get<Label>(d, "lblCount").Text + (browser.Visible && browser.LocationURL == Ui.Get<string>(d, "file") ? " shown" : "") + (d.Location == Point.Empty ? " at 0,0" : "") + (Ui.Get<Form1>(d, "mainForm").tmrRegisterInfo.Enabled ? " after the prompt was armed" : ""));
+				Form1 main = Ui.Get<Form1>(d, "mainForm");
+				AxSHDocVw.AxWebBrowser browser = main.axWebBrowser1;
+				this.log.Add(Ui.Get<Label>(d, "lblCount").Text + (browser.Visible && browser.LocationURL == Ui.Get<string>(d, "file") ? " shown" : "") + (d.Location == Point.Empty ? " at 0,0" : "") + (main.tmrRegisterInfo.Enabled ? " after the prompt was armed" : ""));
 				this.log.AddRange(Ui.Get<ComboBox>(d, "cboType").Items.Cast<string>());
 				Ui.Get<ComboBox>(d, "cboType").SelectedItem = type;
 				Ui.Get<TextBox>(d, "txtKeywords").Text = keywords;
