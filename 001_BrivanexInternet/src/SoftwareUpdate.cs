@@ -69,8 +69,8 @@ namespace Brivanex.Internet
             #region Стандартное скачивание файла с описанием обновлений
 
 
-			byte[] buffer = _wc.DownloadData(applicationXmlUrl);
-			xml = Encoding.ASCII.GetString(buffer,0,buffer.Length);
+			byte[] buffer = _wc.DownloadData(SecureUrl(applicationXmlUrl));
+			xml = new StreamReader(new MemoryStream(buffer)).ReadToEnd();
             #endregion
 
 			filesToUnzip = new ArrayList();
@@ -119,9 +119,7 @@ namespace Brivanex.Internet
 							// Получаем строку с номером сборки
 							string lastBuildNumberStr = n.Attributes["build"].InnerText;
 
-							int lastBuildNumberInt = Convert.ToInt32(lastBuildNumberStr.Replace(".",""));
-
-							if(lastBuildNumberInt>Convert.ToInt32(buildNumber.Replace(".","")))
+							if(new Version(lastBuildNumberStr)>new Version(buildNumber))
 							{
 								updatesFound++;
 								list.Add(n.Attributes["download"].InnerText);
@@ -149,20 +147,23 @@ namespace Brivanex.Internet
 		/// <returns>True - операция прошла успешно</returns>
 		public bool Download(string url)
 		{	
+			Stream stream = null;
+			FileStream outStream = null;
+			WebResponse response = null;
 			try
 			{
-				Stream stream = _wc.OpenRead(url);
+				stream = _wc.OpenRead(SecureUrl(url));
 
 				string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 				path = path+"\\"+Guid.NewGuid()+".zip";
-				FileStream outStream = new FileStream(path, FileMode.CreateNew,FileAccess.Write);
+				outStream = new FileStream(path, FileMode.CreateNew,FileAccess.Write);
 
 				byte[] buffer = new byte[1024];
 				int bytesSize = 0;
 				int downloadedBytes = 0;
 
 				WebRequest request = WebRequest.Create(url);
-				WebResponse response = request.GetResponse();
+				response = request.GetResponse();
 
 				SoftwareUpdateEventArgs browserEventArgs = new SoftwareUpdateEventArgs();
 				browserEventArgs.totalDownloadSize = Convert.ToInt32( response.ContentLength );
@@ -193,6 +194,28 @@ namespace Brivanex.Internet
 			{
 				throw ex;
 			}
+			finally
+			{
+				if(outStream!=null)
+					outStream.Close();
+				if(stream!=null)
+					stream.Close();
+				if(response!=null)
+					response.Close();
+			}
+		}
+
+		/// <summary>
+		/// Описание и файлы обновлений принимаются только по HTTPS: сервер подтверждает себя
+		/// сертификатом, и подменить их в пути нельзя.
+		/// </summary>
+		/// <param name="url">Адрес описания или файла обновления</param>
+		/// <returns>Тот же адрес</returns>
+		private static string SecureUrl(string url)
+		{
+			if(new Uri(url).Scheme!=Uri.UriSchemeHttps)
+				throw new WebException("Updates are accepted over HTTPS only: "+url);
+			return url;
 		}
 
 		/// <summary>

@@ -1,13 +1,17 @@
 // Stands in for the maker's web site: serves the update folder (applications.xml and the zips it
 // names) and answers the registration web service (SOAP 1.1 IsAlive, WriteRegistrationInfo).
-// Usage: WebServer <port> <update folder> <registrations file>; listens on 127.0.0.1 until killed.
-// Requests in proxy form (GET http://any.host/file) are answered too, so the server can stand in
-// for the web site behind a proxy (Mono never sends requests for 127.0.0.1 through a proxy).
+// Usage: WebServer <port> <update folder> <registrations file> <certificate.pfx>; listens on 127.0.0.1
+// until killed. A connection that opens with a TLS handshake is answered over HTTPS with the certificate
+// (made for localhost by .ci/run). Requests in proxy form (GET http://any.host/file, or CONNECT any.host:443
+// and HTTPS inside the tunnel) are answered too, so the server can stand in for the web site behind a
+// proxy (Mono never sends requests for localhost through a proxy).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -19,19 +23,21 @@ namespace WebServer
 		private static string folder;
 		private static string registrations;
 		private static readonly object fileLock = new object();
+		private static X509Certificate2 certificate;
 
 		private static int Main(string[] args)
 		{
-			if (args.Length != 3)
+			if (args.Length != 4)
 			{
-				Console.Error.WriteLine("usage: WebServer <port> <update folder> <registrations file>");
+				Console.Error.WriteLine("usage: WebServer <port> <update folder> <registrations file> <certificate.pfx>");
 				return 2;
 			}
 			folder = Path.GetFullPath(args[1]).TrimEnd(Path.DirectorySeparatorChar);
 			registrations = Path.GetFullPath(args[2]);
+			certificate = new X509Certificate2(args[3], "");
 			TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
 			listener.Start();
-			Console.WriteLine("listening on http://127.0.0.1:" + args[0] + "/");
+			Console.WriteLine("listening on 127.0.0.1:" + args[0] + " (http and https)");
 			while (true)
 			{
 				TcpClient client = listener.AcceptTcpClient();
@@ -46,40 +52,61 @@ namespace WebServer
 			{
 				try
 				{
-					string[] request = ReadLine(stream).Split(' ');
-					Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-					for (string line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
-					{
-						int colon = line.IndexOf(':');
-						headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
-					}
-					string path = new Uri(new Uri("http://127.0.0.1/"), request[1]).AbsolutePath;
-					if (request[0] == "POST")
-					{
-						string expect;
-						if (headers.TryGetValue("Expect", out expect) && expect.ToLower() == "100-continue")
-						{
-							Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
-						}
-						byte[] body = new byte[int.Parse(headers["Content-Length"])];
-						for (int n = 0, read; n < body.Length; n += read)
-						{
-							if ((read = stream.Read(body, n, body.Length - n)) == 0)
-							{
-								throw new EndOfStreamException();
-							}
-						}
-						Soap(stream, body);
-					}
-					else
-					{
-						Serve(stream, path);
-					}
+					// A TLS record of type 22 (handshake) opens an HTTPS connection.
+					byte[] first = new byte[1];
+					client.Client.Receive(first, SocketFlags.Peek);
+					Answer(first[0] == 22 ? Secure(stream) : stream);
 				}
 				catch (Exception ex)
 				{
 					Console.Error.WriteLine(ex);
 				}
+			}
+		}
+
+		private static Stream Secure(Stream stream)
+		{
+			SslStream ssl = new SslStream(stream, true);
+			ssl.AuthenticateAsServer(certificate);
+			return ssl;
+		}
+
+		private static void Answer(Stream stream)
+		{
+			string[] request = ReadLine(stream).Split(' ');
+			Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+			for (string line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+			{
+				int colon = line.IndexOf(':');
+				headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+			}
+			if (request[0] == "CONNECT")
+			{
+				Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+				Answer(Secure(stream));
+				return;
+			}
+			string path = new Uri(new Uri("http://127.0.0.1/"), request[1]).AbsolutePath;
+			if (request[0] == "POST")
+			{
+				string expect;
+				if (headers.TryGetValue("Expect", out expect) && expect.ToLower() == "100-continue")
+				{
+					Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
+				}
+				byte[] body = new byte[int.Parse(headers["Content-Length"])];
+				for (int n = 0, read; n < body.Length; n += read)
+				{
+					if ((read = stream.Read(body, n, body.Length - n)) == 0)
+					{
+						throw new EndOfStreamException();
+					}
+				}
+				Soap(stream, body);
+			}
+			else
+			{
+				Serve(stream, path);
 			}
 		}
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
@@ -16,7 +17,7 @@ using Xunit;
 
 namespace PersonalDocuments.Tests
 {
-	/// <summary>Jobs 15, 16, 17, 20 against the stand-in web server on 127.0.0.1:8765, as App.config names it.</summary>
+	/// <summary>Jobs 15, 16, 17, 20 against the stand-in web server on 127.0.0.1:8765 (https as localhost), as App.config names it.</summary>
 	public class WebTests : IDisposable
 	{
 		static readonly string Here = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
@@ -42,7 +43,7 @@ namespace PersonalDocuments.Tests
 		void Up()
 		{
 			Assert.False(Listening(), "port 8765 is already in use");
-			server = Process.Start(new ProcessStartInfo("mono", "WebServer.exe 8765 " + temp + "/updates " + temp + "/registrations.txt")
+			server = Process.Start(new ProcessStartInfo("mono", "WebServer.exe 8765 " + temp + "/updates " + temp + "/registrations.txt /etc/ssl/private/webserver-stand-in.pfx")
 				{ WorkingDirectory = Here, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
 			for (int i = 0; i < 100 && !Listening(); i++)
 				Thread.Sleep(100);
@@ -64,11 +65,11 @@ namespace PersonalDocuments.Tests
 			catch (SocketException) { return false; }
 		}
 
-		void Offer(string program, string engine)
+		void Offer(string program, string engine, string site = "https://localhost:8765/", bool bom = false)
 		{
 			File.WriteAllText(temp + "/updates/applications.xml", "<software><application id=\"PERSONAL DOCUMENTS\"><release build=\"" + program
-				+ "\" download=\"http://127.0.0.1:8765/app.zip\" /></application><application id=\"UPDATE ENGINE\"><release build=\"" + engine
-				+ "\" download=\"http://127.0.0.1:8765/engine.zip\" /></application></software>");
+				+ "\" download=\"" + site + "app.zip\" /></application><application id=\"UPDATE ENGINE\"><release build=\"" + engine
+				+ "\" download=\"" + site + "engine.zip\" /></application></software>", new UTF8Encoding(bom));
 		}
 
 		/// <summary>A zip holding the given files (name, content).</summary>
@@ -112,8 +113,10 @@ namespace PersonalDocuments.Tests
 				Ui.Answer(t, m => m.Close());
 			Ui.Fire(f, "mnuUpdates_Click");
 			bool open = true;
-			for (int i = 0; i < 30 && open; i++)
-				open = Ui.Find("Web Update") != null;
+			// The program's own loop runs the check meanwhile: a pump here would take the quit message that
+			// Application.Exit posts when the update is handed over, and the program would never end.
+			for (int i = 0; i < 30 && open; i++, Thread.Sleep(300))
+				open = Ui.Run(() => Application.OpenForms.Cast<Form>().Any(w => w.Text == "Web Update"));
 			Forget(titles);
 			return SeenSince(n) + (open ? "\nWeb Update left open" : "");
 		}
@@ -175,6 +178,9 @@ namespace PersonalDocuments.Tests
 			string seen = Check(main);
 			Assert.StartsWith("Done", seen);
 			Assert.Contains("You have the latest version", seen);
+			// Builds compare part by part: 1.6.10.0 is older than 1.7.0.0.
+			Offer("1.6.10.0", "1.0.0.0");
+			Assert.StartsWith("Done", Check(main));
 
 			Down();
 			seen = Check(main);
@@ -182,12 +188,25 @@ namespace PersonalDocuments.Tests
 			Assert.Contains("Unable to perform update", seen);
 
 			string note = Here + "/EngineNote.txt";
-			Offer("1.7.0.0", "1.0.0.1");
+			Offer("1.7.0.0", "1.0.0.1", "http://127.0.0.1:8765/");
 			Zip("engine.zip", "EngineNote.txt", "engine 1.0.0.1");
 			Up();
 			try
 			{
-				Assert.Equal("", Check(main));
+				// A file offered over plain http is not fetched: only https is trusted for updates.
+				seen = Check(main);
+				Assert.StartsWith("Error", seen);
+				Assert.Contains("HTTPS only", seen);
+				Assert.False(File.Exists(note));
+				// The list saved as UTF-8 with a byte-order mark, as Windows editors write it; a list that
+				// does not read shows its error in an untitled box, once for each application looked up.
+				Offer("1.7.0.0", "1.0.0.1", bom: true);
+				Action<Form> untitled = null;
+				untitled = m => { Ui.Answer("", untitled); m.Close(); };
+				Ui.Answer("", untitled);
+				seen = Check(main);
+				Forget("");
+				Assert.Equal("", seen);
 				Assert.Equal("engine 1.0.0.1", File.ReadAllText(note));
 				Assert.Empty(Home());
 			}
@@ -264,7 +283,7 @@ namespace PersonalDocuments.Tests
 		[Fact]
 		public void ProxyFromConnectionSettingsIsUsedByTheNextCheck()
 		{
-			// Mono never sends 127.0.0.1 through a proxy: the update list is named by a host only the proxy (the stand-in) can reach.
+			// Mono never sends localhost through a proxy: the update list is named by a host only the proxy (the stand-in) can reach.
 			string config = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
 			string original = File.ReadAllText(config);
 			IWebProxy proxy = WebRequest.DefaultWebProxy;
@@ -272,7 +291,7 @@ namespace PersonalDocuments.Tests
 			FieldInfo system = Type.GetType("System.Configuration.ConfigurationManager, System.Configuration, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")
 				.GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
 			object read = system.GetValue(null);
-			File.WriteAllText(config, original.Replace("http://127.0.0.1:8765/applications.xml", "http://updates.example.invalid/applications.xml"));
+			File.WriteAllText(config, original.Replace("https://localhost:8765/applications.xml", "https://updates.example.invalid/applications.xml"));
 			system.SetValue(null, Activator.CreateInstance(system.FieldType.Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
 			try
 			{
