@@ -1872,6 +1872,7 @@ namespace PersonalDocuments
             {
                 File.Delete(cachedFile);
             }
+            xpressDoc.Dispose();
             return found;
         }
 
@@ -2079,17 +2080,20 @@ namespace PersonalDocuments
             if( saveFileDialog1.ShowDialog() == DialogResult.OK )
             {
                 #region Create zip file
+                ZipOutputStream zipFile = null;
+                FileStream fs = null;
+                Progress p = null;
                 try
                 {
                     string filename = saveFileDialog1.FileName;
-                    ZipOutputStream zipFile = new ZipOutputStream(File.Create(filename));
+                    zipFile = new ZipOutputStream(File.Create(filename));
                     //set compression level 1 - 9
                     zipFile.SetLevel(5); //average compression
                     //let's put the database first in the zip file
                     string dbFile = Application.StartupPath + @"\index.mdb";
                     // The database goes into the archive first. Entries are named with full paths,
                     // and restore uses only the file name part.
-                    FileStream fs = File.OpenRead(dbFile);
+                    fs = File.OpenRead(dbFile);
                     byte[] buffer = new byte[fs.Length];
                     fs.Read(buffer,0,buffer.Length);
                     ZipEntry entry = new ZipEntry(dbFile);
@@ -2100,7 +2104,7 @@ namespace PersonalDocuments
                     string backupPath = Application.StartupPath + @"\Documents\Storage";
                     DirectoryInfo di = new DirectoryInfo(backupPath);
                     FileInfo[] storedDocs = di.GetFiles("*.*");                    
-                    Progress p = new Progress();
+                    p = new Progress();
                     p.Show();
                     p.TopMost = true;
                     p.progressBar1.Minimum = 0;
@@ -2127,6 +2131,9 @@ namespace PersonalDocuments
                 }
                 catch(Exception x)
                 {
+                    if( fs != null ) fs.Close();
+                    if( p != null ) p.Close();
+                    if( zipFile != null ) zipFile.Close();
                     notifyIconEx1.ShowBalloon("Backup failed",x.Message,
                         NETXP.Components.NotifyInfoFlags.Error,1000);
                     
@@ -2139,10 +2146,18 @@ namespace PersonalDocuments
         {
             if( this.openFileDialog2.ShowDialog() == DialogResult.OK )
             {
-                // The archive is read once beforehand to count entries, so the progress bar has a
-                // maximum.
-                int fs = this.GetFileCountInZip(openFileDialog2.FileName);
-                ExtractArchive(openFileDialog2.FileName,fs);
+                try
+                {
+                    // The archive is read once beforehand to count entries, so the progress bar has a
+                    // maximum.
+                    int fs = this.GetFileCountInZip(openFileDialog2.FileName);
+                    ExtractArchive(openFileDialog2.FileName,fs);
+                }
+                catch(Exception x)
+                {
+                    notifyIconEx1.ShowBalloon("Restore failed",x.Message,
+                        NETXP.Components.NotifyInfoFlags.Error,1000);
+                }
             }
         }
         public int GetFileCountInZip(string zipFilename)
@@ -2151,18 +2166,24 @@ namespace PersonalDocuments
             ZipInputStream zipStream = new ZipInputStream(File.OpenRead(zipFilename));
             ZipEntry entry = null;
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();            
-            while ((entry=zipStream.GetNextEntry())!=null)
+            try
             {
-                cont++;
-                stringBuilder.Append("<tr><td>");
-                stringBuilder.Append(entry.Name);
-                stringBuilder.Append("</td><td>");
-                stringBuilder.Append(entry.Size.ToString());
-                stringBuilder.Append("</td><td>");
-                stringBuilder.Append(entry.CompressedSize.ToString());
-                stringBuilder.Append("</td></tr>\r\n");
+                while ((entry=zipStream.GetNextEntry())!=null)
+                {
+                    cont++;
+                    stringBuilder.Append("<tr><td>");
+                    stringBuilder.Append(entry.Name);
+                    stringBuilder.Append("</td><td>");
+                    stringBuilder.Append(entry.Size.ToString());
+                    stringBuilder.Append("</td><td>");
+                    stringBuilder.Append(entry.CompressedSize.ToString());
+                    stringBuilder.Append("</td></tr>\r\n");
+                }
             }
-            zipStream.Close();
+            finally
+            {
+                zipStream.Close();
+            }
             return cont;
         }
 

@@ -413,12 +413,13 @@ namespace PersonalDocuments
 				img.SaveMultiPage = true;
 				img.SaveFile();
 			}
+			img.Dispose();
 
-			//delete the original image
-			if(File.Exists(this.originalFilename))
+			//delete the original image once the saved file has taken its place in the index
+			if(File.Exists(actualFilename) && this.ReplaceImageReference(this._docid, actualFilename)
+				&& File.Exists(this.originalFilename))
 				File.Delete(this.originalFilename);
 
-			this.ReplaceImageReference(this._docid, actualFilename);
 			this.Close();
 		}
 
@@ -577,7 +578,7 @@ namespace PersonalDocuments
 					else
 						if(this.treeView1.Nodes[0].Nodes.Count == 2)
 						{
-							this.treeView1.SelectedNode = this.treeView1.Nodes[0].Nodes[0];
+							this.treeView1.SelectedNode = this.treeView1.Nodes[0].Nodes[1 - this.treeView1.SelectedNode.Index];
 							this.picImagXpress1.FileName = Form1.cacheFolder + "\\" + this.treeView1.SelectedNode.Text + ".tif";;
 						}
 						else

@@ -399,6 +399,11 @@ namespace PersonalDocuments.Tests
 				Ui.Fire(f, "menuItem2_Click");
 				Assert.Equal(lost, File.ReadAllBytes(Storage(stored[1])));
 				Assert.Equal(3, Sql("SELECT id FROM docindexes").Count);
+
+				// A file that is not a zip archive: the restore says so and the program goes on.
+				Answers("Open", Pick(jpg, "Open"));
+				Ui.Fire(f, "menuItem2_Click");
+				Assert.NotNull(Ui.Find("Restore failed"));
 			}
 			finally
 			{
