@@ -168,11 +168,11 @@ namespace PersonalDocuments.Tests
 		/// </summary>
 		public static void EndMain()
 		{
-			for (int i = 0; i < 40 && Run(() => Application.MessageLoop); i++)
+			for (int i = 0; i < 40 && Run(InRun); i++)
 				Thread.Sleep(50);
 			Run(() =>
 			{
-				if (!Application.MessageLoop)
+				if (!InRun())
 					return;
 				BindingFlags any = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 				Type thread = typeof(Application).GetNestedType("MWFThread", any);
@@ -180,8 +180,17 @@ namespace PersonalDocuments.Tests
 				((ApplicationContext)thread.GetProperty("Context", any).GetValue(current)).MainForm = null;
 				Application.ExitThread();
 			});
-			for (int i = 0; i < 40 && Run(() => Application.MessageLoop); i++)
+			for (int i = 0; i < 40 && Run(InRun); i++)
 				Thread.Sleep(50);
+		}
+
+		/// <summary>
+		/// Whether this step runs inside Application.Run, that is a Main that has not ended. Mono's
+		/// Application.MessageLoop reads false there once a modal dialog inside it has closed.
+		/// </summary>
+		static bool InRun()
+		{
+			return new System.Diagnostics.StackTrace().GetFrames().Any(s => s.GetMethod().DeclaringType == typeof(Application) && s.GetMethod().Name == "Run");
 		}
 
 		public static void Pump(int ms)
