@@ -188,7 +188,7 @@ namespace PersonalDocuments.Tests
 		/// Whether this step runs inside Application.Run, that is a Main that has not ended. Mono's
 		/// Application.MessageLoop reads false there once a modal dialog inside it has closed.
 		/// </summary>
-		static bool InRun()
+		public static bool InRun()
 		{
 			return new System.Diagnostics.StackTrace().GetFrames().Any(s => s.GetMethod().DeclaringType == typeof(Application) && s.GetMethod().Name == "Run");
 		}

@@ -121,11 +121,6 @@ namespace PersonalDocuments.Tests
 			return SeenSince(n) + (open ? "\nWeb Update left open" : "");
 		}
 
-		static bool InMain()
-		{
-			return Ui.Run(() => new StackTrace().GetFrames().Any(s => s.GetMethod().DeclaringType == typeof(Form1)));
-		}
-
 		/// <summary>The arguments of the SoftwareUpdater.exe this process started; it is stopped, as here it would wait for the test runner to end.</summary>
 		static string[] StopUpdater()
 		{
@@ -230,7 +225,7 @@ namespace PersonalDocuments.Tests
 			{
 				Assert.StartsWith("Software update", Check(main));
 				main = null;
-				for (int i = 0; i < 100 && !(ended = !InMain()); i++)
+				for (int i = 0; i < 100 && !(ended = !Ui.Run(Ui.InRun)); i++)
 					Thread.Sleep(100);
 			}
 			finally
