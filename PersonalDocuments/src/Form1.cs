@@ -48,7 +48,7 @@ namespace PersonalDocuments
         private System.Windows.Forms.MenuItem mnuActivation;
 		private System.Windows.Forms.MenuItem mnuContents;
 		private System.Windows.Forms.MenuItem mnuUpdates;
-		private System.Windows.Forms.MenuItem menuItem6;
+		private System.Windows.Forms.MenuItem mnuConnectionSettings;
 		private System.Windows.Forms.MenuItem mnuDocumentTypeManager;
 		private System.Windows.Forms.MenuItem mnuSearchLibrary;
 		private System.Windows.Forms.MenuItem mnuOptions;
@@ -86,20 +86,20 @@ namespace PersonalDocuments
         private NETXP.Components.ImageStore notifyBg;
         private NETXP.Components.ImageStore imageStore1;
         public System.Windows.Forms.Timer tmrRegisterInfo;
-        private MenuItem menuItem1;
+        private MenuItem mnuOptionsSeparator1;
         private MenuItem mnuBackup;
-        private MenuItem menuItem2;
+        private MenuItem mnuRestoreBackup;
         private OpenFileDialog openFileDialog2;
         private SaveFileDialog saveFileDialog1;
-        private MenuItem menuItem3;
+        private MenuItem mnuOptionsSeparator2;
         private MenuItem mnuStatistics;
         private MenuItem mnuDocumentSeparator;
         private PICSSXBarcode picssxBarcode1;
-        private MenuItem menuItem4;
+        private MenuItem mnuContextSeparator1;
         private MenuItem mnuSplitDocument;
         private MenuItem mnuDeleteFullDocument;
         private Timer tmrNetworkStatus;
-        private Timer timer2;
+        private Timer tmrPageButtons;
         private MenuItem mnuInternetSearch;
         private NETXP.Controls.Bars.StatusBar statusBar1;
 
@@ -147,11 +147,11 @@ namespace PersonalDocuments
             this.mnuStartOver = new System.Windows.Forms.MenuItem();
             this.mnuExit = new System.Windows.Forms.MenuItem();
             this.mnuOptions = new System.Windows.Forms.MenuItem();
-            this.menuItem6 = new System.Windows.Forms.MenuItem();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
+            this.mnuConnectionSettings = new System.Windows.Forms.MenuItem();
+            this.mnuOptionsSeparator1 = new System.Windows.Forms.MenuItem();
             this.mnuBackup = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
-            this.menuItem3 = new System.Windows.Forms.MenuItem();
+            this.mnuRestoreBackup = new System.Windows.Forms.MenuItem();
+            this.mnuOptionsSeparator2 = new System.Windows.Forms.MenuItem();
             this.mnuDocumentSeparator = new System.Windows.Forms.MenuItem();
             this.mnuStatistics = new System.Windows.Forms.MenuItem();
             this.mnuInternetSearch = new System.Windows.Forms.MenuItem();
@@ -163,7 +163,7 @@ namespace PersonalDocuments
             this.mnuAbout = new System.Windows.Forms.MenuItem();
             this.contextMenu1 = new System.Windows.Forms.ContextMenu();
             this.mnuDeletePage = new System.Windows.Forms.MenuItem();
-            this.menuItem4 = new System.Windows.Forms.MenuItem();
+            this.mnuContextSeparator1 = new System.Windows.Forms.MenuItem();
             this.mnuSplitDocument = new System.Windows.Forms.MenuItem();
             this.mnuDeleteFullDocument = new System.Windows.Forms.MenuItem();
             this.imageList1 = new System.Windows.Forms.ImageList(this.components);
@@ -207,7 +207,7 @@ namespace PersonalDocuments
             this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
             this.tmrNetworkStatus = new System.Windows.Forms.Timer(this.components);
             this.picssxBarcode1 = new PegasusImaging.WinForms.SSXBarcode3.PICSSXBarcode();
-            this.timer2 = new System.Windows.Forms.Timer(this.components);
+            this.tmrPageButtons = new System.Windows.Forms.Timer(this.components);
             this.panel1.SuspendLayout();
             this.containerBar1.SuspendLayout();
             this.containerBarClientPanel1.SuspendLayout();
@@ -238,7 +238,7 @@ namespace PersonalDocuments
             this.mnuDocumentTypeManager.Index = 0;
             this.mnuDocumentTypeManager.Shortcut = System.Windows.Forms.Shortcut.CtrlD;
             this.mnuDocumentTypeManager.Text = "&Document type manager";
-            this.mnuDocumentTypeManager.Click += new System.EventHandler(this.menuItem1_Click);
+            this.mnuDocumentTypeManager.Click += new System.EventHandler(this.mnuDocumentTypeManager_Click);
             // 
             // mnuSearchLibrary
             // 
@@ -269,26 +269,26 @@ namespace PersonalDocuments
             // 
             this.mnuOptions.Index = 1;
             this.mnuOptions.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.menuItem6,
-            this.menuItem1,
+            this.mnuConnectionSettings,
+            this.mnuOptionsSeparator1,
             this.mnuBackup,
-            this.menuItem2,
-            this.menuItem3,
+            this.mnuRestoreBackup,
+            this.mnuOptionsSeparator2,
             this.mnuDocumentSeparator,
             this.mnuStatistics,
             this.mnuInternetSearch});
             this.mnuOptions.Text = "&Options";
             // 
-            // menuItem6
+            // mnuConnectionSettings
             // 
-            this.menuItem6.Index = 0;
-            this.menuItem6.Text = "&Connection Settings for Web Update";
-            this.menuItem6.Click += new System.EventHandler(this.menuItem6_Click);
+            this.mnuConnectionSettings.Index = 0;
+            this.mnuConnectionSettings.Text = "&Connection Settings for Web Update";
+            this.mnuConnectionSettings.Click += new System.EventHandler(this.mnuConnectionSettings_Click);
             // 
-            // menuItem1
+            // mnuOptionsSeparator1
             // 
-            this.menuItem1.Index = 1;
-            this.menuItem1.Text = "-";
+            this.mnuOptionsSeparator1.Index = 1;
+            this.mnuOptionsSeparator1.Text = "-";
             // 
             // mnuBackup
             // 
@@ -296,16 +296,16 @@ namespace PersonalDocuments
             this.mnuBackup.Text = "Backup data and documents";
             this.mnuBackup.Click += new System.EventHandler(this.mnuBackup_Click);
             // 
-            // menuItem2
+            // mnuRestoreBackup
             // 
-            this.menuItem2.Index = 3;
-            this.menuItem2.Text = "Restore backup";
-            this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+            this.mnuRestoreBackup.Index = 3;
+            this.mnuRestoreBackup.Text = "Restore backup";
+            this.mnuRestoreBackup.Click += new System.EventHandler(this.mnuRestoreBackup_Click);
             // 
-            // menuItem3
+            // mnuOptionsSeparator2
             // 
-            this.menuItem3.Index = 4;
-            this.menuItem3.Text = "-";
+            this.mnuOptionsSeparator2.Index = 4;
+            this.mnuOptionsSeparator2.Text = "-";
             // 
             // mnuDocumentSeparator
             // 
@@ -357,7 +357,7 @@ namespace PersonalDocuments
             // 
             this.mnuActivation.Index = 3;
             this.mnuActivation.Text = "Enter activation code";
-            this.mnuActivation.Click += new System.EventHandler(this.menuItem4_Click);
+            this.mnuActivation.Click += new System.EventHandler(this.mnuActivation_Click);
             // 
             // mnuAbout
             // 
@@ -369,7 +369,7 @@ namespace PersonalDocuments
             // 
             this.contextMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.mnuDeletePage,
-            this.menuItem4,
+            this.mnuContextSeparator1,
             this.mnuSplitDocument,
             this.mnuDeleteFullDocument});
             this.contextMenu1.Popup += new System.EventHandler(this.contextMenu1_Popup);
@@ -380,10 +380,10 @@ namespace PersonalDocuments
             this.mnuDeletePage.Text = "Delete Page";
             this.mnuDeletePage.Click += new System.EventHandler(this.mnuDeletePage_Click);
             // 
-            // menuItem4
+            // mnuContextSeparator1
             // 
-            this.menuItem4.Index = 1;
-            this.menuItem4.Text = "-";
+            this.mnuContextSeparator1.Index = 1;
+            this.mnuContextSeparator1.Text = "-";
             // 
             // mnuSplitDocument
             // 
@@ -925,10 +925,10 @@ namespace PersonalDocuments
             this.picssxBarcode1.SN = "BARCODE_SERIAL_NUMBER_PLACEHOLDER";
             this.picssxBarcode1.WriteChecksumChar = 0;
             // 
-            // timer2
+            // tmrPageButtons
             // 
-            this.timer2.Enabled = true;
-            this.timer2.Tick += new System.EventHandler(this.timer1_Tick);
+            this.tmrPageButtons.Enabled = true;
+            this.tmrPageButtons.Tick += new System.EventHandler(this.tmrPageButtons_Tick);
             //
             // Form1
             //
@@ -1062,9 +1062,9 @@ namespace PersonalDocuments
 
         private string GetBuildNumber()
         {
-            Assembly myAss = Assembly.GetEntryAssembly();
-            AssemblyName myAssName = myAss.GetName();
-            Version verInfo = myAssName.Version;
+            Assembly entryAssembly = Assembly.GetEntryAssembly();
+            AssemblyName entryAssemblyName = entryAssembly.GetName();
+            Version verInfo = entryAssemblyName.Version;
             return verInfo.ToString();
         }
 
@@ -1359,19 +1359,19 @@ namespace PersonalDocuments
             }
             else
             {
-                TreeNode partent = null;                
+                TreeNode parent = null;                
                 // Pages always go to the last document node. btnScan_Activate therefore has to
                 // create "Document 1" before the session starts, or LastNode would be null here.
                 workingNode = treeView1.Nodes[0].LastNode;
                     //ok, it's not an document separator, let's assign to the last document
-                partent = workingNode;
-                TreeNode pNew = partent.Nodes.Add(pageName);
+                parent = workingNode;
+                TreeNode pNew = parent.Nodes.Add(pageName);
                 pNew.ImageIndex = 1;
                 pNew.SelectedImageIndex = 1;                            
                 picImagXpress1.FileName = path;            
                 picImagXpress1.Refresh();
 
-                partent.ExpandAll();
+                parent.ExpandAll();
                 this.EnableToolbar(true);
                 this.btnScan.Enabled = false;
                 this.btnNextPage.Enabled = false;
@@ -1596,19 +1596,19 @@ namespace PersonalDocuments
             {
                 pdfDocs.Add(externalPDF);
             }
-            int cont2 = 0;
+            int position = 0;
             foreach( String sourceFile in pdfDocs )
             {
-                cont2++;
+                position++;
                 // The classification dialog is opened only when no top-level window with that
                 // title already exists.
                 int wnd = FindWindow(null,"Document Classification");
                 if( wnd == 0 )
                 {                    
-                    // cont2 is the 1-based position of this file among the files to classify, and
+                    // position is the 1-based place of this file among the files to classify, and
                     // pdfDocs.Count is their total.
                     DocumentClassification dc = new DocumentClassification(this,notifyIconEx1,
-                        sourceFile,cont2,pdfDocs.Count);
+                        sourceFile,position,pdfDocs.Count);
                     dc.Top = 0;
                     dc.Left = 0;
                     dc.TopMost = true;
@@ -1703,7 +1703,7 @@ namespace PersonalDocuments
         {
         }
 
-        private void menuItem1_Click(object sender, System.EventArgs e)
+        private void mnuDocumentTypeManager_Click(object sender, System.EventArgs e)
         {
             DocumentTypes dt = new DocumentTypes();
             dt.ShowDialog();            
@@ -1826,12 +1826,11 @@ namespace PersonalDocuments
         public bool DetectBarcodeSeparator(string imageFileName, PICSSXBarcode picssxBarcode)
         {
             bool found = false;
-            string TIFFPath = imageFileName;
             PegasusImaging.WinForms.ImagXpress7.PICImagXpress xpressDoc = new PegasusImaging.WinForms.ImagXpress7.PICImagXpress();
             xpressDoc.DisplayMode = PegasusImaging.WinForms.ImagXpress7.enumPicDisplayMode.pxMODE_DEVICEDEPENDANT;
             xpressDoc.SaveFileType = PegasusImaging.WinForms.ImagXpress7.enumSaveFileType.ioGIF;
             xpressDoc.SaveTIFFCompression = PegasusImaging.WinForms.ImagXpress7.enumSaveTIFFCompression.pxTIFF_CCITT4;
-            xpressDoc.FileName = TIFFPath;
+            xpressDoc.FileName = imageFileName;
 
             string cachedDir = System.Windows.Forms.Application.StartupPath + @"\Convert";
             if (!Directory.Exists(cachedDir))
@@ -1901,7 +1900,7 @@ namespace PersonalDocuments
             return value == 1;
         }
 
-        private void menuItem4_Click(object sender, System.EventArgs e)
+        private void mnuActivation_Click(object sender, System.EventArgs e)
         {
             ActivationCode code = new ActivationCode();
             code.ShowDialog();
@@ -1924,7 +1923,7 @@ namespace PersonalDocuments
             wu.Show();
         }
 
-        private void menuItem6_Click(object sender, System.EventArgs e)
+        private void mnuConnectionSettings_Click(object sender, System.EventArgs e)
         {
             ProxySettings ps = new ProxySettings();
             ps.ShowDialog();
@@ -2142,7 +2141,7 @@ namespace PersonalDocuments
             }
         }
 
-        private void menuItem2_Click(object sender, System.EventArgs e)
+        private void mnuRestoreBackup_Click(object sender, System.EventArgs e)
         {
             if( this.openFileDialog2.ShowDialog() == DialogResult.OK )
             {
@@ -2150,8 +2149,8 @@ namespace PersonalDocuments
                 {
                     // The archive is read once beforehand to count entries, so the progress bar has a
                     // maximum.
-                    int fs = this.GetFileCountInZip(openFileDialog2.FileName);
-                    ExtractArchive(openFileDialog2.FileName,fs);
+                    int fileCount = this.GetFileCountInZip(openFileDialog2.FileName);
+                    ExtractArchive(openFileDialog2.FileName,fileCount);
                 }
                 catch(Exception x)
                 {
@@ -2162,29 +2161,20 @@ namespace PersonalDocuments
         }
         public int GetFileCountInZip(string zipFilename)
         {
-            int cont = 0;
+            int count = 0;
             ZipInputStream zipStream = new ZipInputStream(File.OpenRead(zipFilename));
-            ZipEntry entry = null;
-            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();            
             try
             {
-                while ((entry=zipStream.GetNextEntry())!=null)
+                while (zipStream.GetNextEntry()!=null)
                 {
-                    cont++;
-                    stringBuilder.Append("<tr><td>");
-                    stringBuilder.Append(entry.Name);
-                    stringBuilder.Append("</td><td>");
-                    stringBuilder.Append(entry.Size.ToString());
-                    stringBuilder.Append("</td><td>");
-                    stringBuilder.Append(entry.CompressedSize.ToString());
-                    stringBuilder.Append("</td></tr>\r\n");
+                    count++;
                 }
             }
             finally
             {
                 zipStream.Close();
             }
-            return cont;
+            return count;
         }
 
         public void ExtractArchive(string zipFilename, int fileCount)
@@ -2274,7 +2264,7 @@ namespace PersonalDocuments
             stats.ShowDialog();                        
         }
 
-        private void timer1_Tick(object sender, System.EventArgs e)
+        private void tmrPageButtons_Tick(object sender, System.EventArgs e)
         {            
             if( treeView1.SelectedNode != null )
             {

@@ -271,7 +271,7 @@ namespace PersonalDocuments.Tests
 					types = Ui.Get<ListBox>(d, "lstTypes").Items.Cast<string>().ToList();
 					d.Close();
 				});
-				Ui.Fire(f, "menuItem1_Click");
+				Ui.Fire(f, "mnuDocumentTypeManager_Click");
 				Assert.Contains("Warranty", types);
 				Assert.DoesNotContain("Medical", types);
 
@@ -396,13 +396,13 @@ namespace PersonalDocuments.Tests
 				byte[] lost = File.ReadAllBytes(Storage(stored[1]));
 				File.Delete(Storage(stored[1]));
 				Answers("Open", Pick(zip, "Open"));
-				Ui.Fire(f, "menuItem2_Click");
+				Ui.Fire(f, "mnuRestoreBackup_Click");
 				Assert.Equal(lost, File.ReadAllBytes(Storage(stored[1])));
 				Assert.Equal(3, Sql("SELECT id FROM docindexes").Count);
 
 				// A file that is not a zip archive: the restore says so and the program goes on.
 				Answers("Open", Pick(jpg, "Open"));
-				Ui.Fire(f, "menuItem2_Click");
+				Ui.Fire(f, "mnuRestoreBackup_Click");
 				Assert.NotNull(Ui.Find("Restore failed"));
 			}
 			finally

@@ -181,7 +181,7 @@ namespace PersonalDocuments.Tests
 				Rectangle v = at(this.Viewer), s = at(Ui.Get<Control>(this.f, "statusBar1"));
 				return v.Left >= s.Left && v.Right <= s.Right && v.Bottom <= s.Top;
 			}));
-			// timer2 drives timer1_Tick: the move and delete buttons follow the selection by themselves.
+			// tmrPageButtons drives tmrPageButtons_Tick: the move and delete buttons follow the selection by themselves.
 			Select("page001");
 			Assert.Equal("-,MoveDown,Delete", Enabled("btnMoveUp", "btnMoveDown", "btnDelete"));
 			Assert.EndsWith("page001.tif", Ui.Run(() => this.Viewer.FileName));

@@ -99,7 +99,7 @@ namespace PersonalDocuments.Tests
 				}
 				d.Close();
 			})));
-			Ui.Fire(f, "menuItem4_Click");
+			Ui.Fire(f, "mnuActivation_Click");
 			Assert.Equal(2, said.Count);
 			Assert.All(said, s => Assert.Contains("The activation code is not valid for this computer.", s));
 			Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Brivanex Software\Licenses"));

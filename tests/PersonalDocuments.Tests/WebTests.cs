@@ -302,7 +302,7 @@ namespace PersonalDocuments.Tests
 						Ui.Get<TextBox>(d, "txtUser").Text = "me";
 						Ui.Click(d, "OK");
 					});
-					Ui.Fire(main, "menuItem6_Click");
+					Ui.Fire(main, "mnuConnectionSettings_Click");
 					string seen = Check(main);
 					Assert.StartsWith(port == "8765" ? "Done" : "Error", seen);
 				}
