@@ -10,7 +10,7 @@ namespace PersonalDocuments
 	{
 		// 1 Inch = 1440 twips
 		private const int twipsPerInch = 1440;
-		private System.Windows.Forms.Button button2;
+		private System.Windows.Forms.Button buttonClose;
 		private System.Windows.Forms.Label labelStatus;
 		private PegasusImaging.WinForms.ImagXpress7.PICImagXpress picImagXpress;
 		private System.Windows.Forms.Button buttonPrint;
@@ -46,7 +46,7 @@ namespace PersonalDocuments
 			components = new System.ComponentModel.Container();
 			this.picImagXpress = new PegasusImaging.WinForms.ImagXpress7.PICImagXpress();
 			this.buttonPrint = new System.Windows.Forms.Button();
-			this.button2 = new System.Windows.Forms.Button();
+			this.buttonClose = new System.Windows.Forms.Button();
 			this.labelStatus = new System.Windows.Forms.Label();
 			this.labelResult = new System.Windows.Forms.Label();
 			this.printDialog1 = new System.Windows.Forms.PrintDialog();
@@ -216,15 +216,15 @@ namespace PersonalDocuments
 			this.toolTip1.SetToolTip(this.buttonPrint, "Print your barcode separators");
 			this.buttonPrint.Click += new System.EventHandler(this.buttonPrint_Click);
 			// 
-			// button2
+			// buttonClose
 			// 
-			this.button2.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.button2.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.button2.Location = new System.Drawing.Point(288, 280);
-			this.button2.Name = "button2";
-			this.button2.TabIndex = 2;
-			this.button2.Text = "Close";
-			this.toolTip1.SetToolTip(this.button2, "Close this screen");
+			this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.buttonClose.FlatStyle = System.Windows.Forms.FlatStyle.System;
+			this.buttonClose.Location = new System.Drawing.Point(288, 280);
+			this.buttonClose.Name = "buttonClose";
+			this.buttonClose.TabIndex = 2;
+			this.buttonClose.Text = "Close";
+			this.toolTip1.SetToolTip(this.buttonClose, "Close this screen");
 			// 
 			// labelStatus
 			// 
@@ -258,7 +258,7 @@ namespace PersonalDocuments
 			this.ClientSize = new System.Drawing.Size(568, 312);
 			this.Controls.Add(this.labelResult);
 			this.Controls.Add(this.labelStatus);
-			this.Controls.Add(this.button2);
+			this.Controls.Add(this.buttonClose);
 			this.Controls.Add(this.buttonPrint);
 			this.Controls.Add(this.picImagXpress);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -335,8 +335,8 @@ namespace PersonalDocuments
 			decimal PageHeight = e.PageBounds.Height;
   
 			//Convert page size from hundredths of an inch to twips
-			decimal widthTemp = PageWidth/100 * (decimal)twipsPerInch;
-			decimal heightTemp = PageHeight/100 * (decimal)twipsPerInch;
+			decimal widthTemp = PageWidth/100 * twipsPerInch;
+			decimal heightTemp = PageHeight/100 * twipsPerInch;
 
 			// Printed barcode is 3.5 inches wide (5040 twips) and 1 inch high.
 			picImagXpress.PrinterWidth = 5040;
@@ -344,8 +344,8 @@ namespace PersonalDocuments
 			// Centres the barcode on the page in twips, e.g. a page of 850 by 1100 hundredths
 			// gives 12240 by 15840 twips, so left = (12240 - 5040) / 2 = 3600 and top = (15840 -
 			// 1440) / 2 = 7200.
-			picImagXpress.PrinterLeft = (int)((widthTemp - (decimal)picImagXpress.PrinterWidth) / ((decimal)2.0));
-			picImagXpress.PrinterTop = (int)((heightTemp - (decimal)picImagXpress.PrinterHeight) / ((decimal)2.0));
+			picImagXpress.PrinterLeft = (int)((widthTemp - picImagXpress.PrinterWidth) / 2);
+			picImagXpress.PrinterTop = (int)((heightTemp - picImagXpress.PrinterHeight) / 2);
 
 
 			IntPtr HDC;
