@@ -165,8 +165,8 @@ namespace Brivanex.Internet
 				WebRequest request = WebRequest.Create(url);
 				response = request.GetResponse();
 
-				SoftwareUpdateEventArgs browserEventArgs = new SoftwareUpdateEventArgs();
-				browserEventArgs.totalDownloadSize = Convert.ToInt32( response.ContentLength );
+				SoftwareUpdateEventArgs downloadEventArgs = new SoftwareUpdateEventArgs();
+				downloadEventArgs.totalDownloadSize = Convert.ToInt32( response.ContentLength );
 
 				while((bytesSize = stream.Read(buffer,0,buffer.Length))!=0)
 				{
@@ -176,8 +176,8 @@ namespace Brivanex.Internet
 
 					if(OnDownloadData!=null)
 					{	
-						browserEventArgs.bytesReadSoFar = downloadedBytes;
-						OnDownloadData(this, browserEventArgs);
+						downloadEventArgs.bytesReadSoFar = downloadedBytes;
+						OnDownloadData(this, downloadEventArgs);
 					}
 				}
 				

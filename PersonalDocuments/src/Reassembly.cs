@@ -579,7 +579,7 @@ namespace PersonalDocuments
 						if(this.treeView1.Nodes[0].Nodes.Count == 2)
 						{
 							this.treeView1.SelectedNode = this.treeView1.Nodes[0].Nodes[1 - this.treeView1.SelectedNode.Index];
-							this.picImagXpress1.FileName = Form1.cacheFolder + "\\" + this.treeView1.SelectedNode.Text + ".tif";;
+							this.picImagXpress1.FileName = Form1.cacheFolder + "\\" + this.treeView1.SelectedNode.Text + ".tif";
 						}
 						else
 							this.treeView1.SelectedNode = this.treeView1.Nodes[0];

@@ -112,11 +112,11 @@ namespace PersonalDocuments
 
 		private void ReadProxySettings()
 		{
-			Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.Registry.CurrentUser;
-			Microsoft.Win32.RegistryKey key = hklm.OpenSubKey(@"Software\Brivanex Software\Proxy", true);
+			Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
+			Microsoft.Win32.RegistryKey key = currentUser.OpenSubKey(@"Software\Brivanex Software\Proxy", true);
 			if(null == key)
 			{
-				key = hklm.CreateSubKey(@"Software\Brivanex Software\Proxy");
+				key = currentUser.CreateSubKey(@"Software\Brivanex Software\Proxy");
 			}
 			proxyServer = key.GetValue("Server", "").ToString();
 			proxyUser = key.GetValue("User", "").ToString();
@@ -124,7 +124,7 @@ namespace PersonalDocuments
 			proxyDomain = key.GetValue("Domain", "").ToString();
 			proxyPort = key.GetValue("Port", "8080").ToString();
 			key.Close();
-			hklm.Close();
+			currentUser.Close();
 		}
 		private void timer1_Tick(object sender, System.EventArgs e)
 		{
@@ -138,11 +138,11 @@ namespace PersonalDocuments
 				string xmlfile = System.Configuration.ConfigurationSettings.AppSettings["UpdateXml"];
 				SoftwareUpdate software = new SoftwareUpdate(xmlfile, proxyServer, proxyPort, proxyUser, proxyPassword, proxyDomain);
 				software.OnDownloadData += new Brivanex.Internet.SoftwareUpdate.DownloadData(softwareUpdate_OnDownloadData);
-				int noChange;
+				int updatesFound;
 				string[] fileToDownload, engineFileToDownload;
 				string exeFilePath = System.Windows.Forms.Application.StartupPath + "\\SoftwareUpdater.exe";
 				string engineVersion = software.GetAssemblyFileVersion(exeFilePath);
-				if (software.IsNewVersionAvailable("PERSONAL DOCUMENTS", version, out noChange, out fileToDownload) == true)
+				if (software.IsNewVersionAvailable("PERSONAL DOCUMENTS", version, out updatesFound, out fileToDownload) == true)
 				{
 					if (this.silent == true) this.Show();
 					System.Windows.Forms.MessageBox.Show("A new update is available. Your software will be updated, press OK to continue", "Software update", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -152,7 +152,7 @@ namespace PersonalDocuments
 					}
 					software.ApplyUpdates(exeFilePath);
 				}
-				else if (software.IsNewVersionAvailable("UPDATE ENGINE", engineVersion, out noChange, out engineFileToDownload) == true)
+				else if (software.IsNewVersionAvailable("UPDATE ENGINE", engineVersion, out updatesFound, out engineFileToDownload) == true)
 				{
 					if (this.silent == true) this.Show();
 					foreach (string fileName in engineFileToDownload)
